@@ -1,0 +1,3 @@
+public interface IActivateable {
+	void Activate();
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public interface ICollisionDirector {
+	bool CollisionPreStep(RaycastHit2D hit);
+}

@@ -1,0 +1,1 @@
+public enum PortalType { Blue, Yellow, StartLevel, EndLevel} 

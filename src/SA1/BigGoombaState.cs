@@ -1,0 +1,3 @@
+namespace SA1 {
+	public enum BigGoombaState { Normal, InShell }
+}

@@ -1,0 +1,5 @@
+namespace SA1 {
+	public interface IAreaSwitcher {
+		void SwitchArea();
+	}
+}

@@ -1,0 +1,3 @@
+namespace SA1 {
+	enum InputDirection { UP, DOWN, LEFT, RIGHT }
+}
