@@ -21,7 +21,7 @@ public class FollowTarget : MonoBehaviour
   public void SetCameraPosition(CameraPosition position)
   {
 
-      if (position == CameraPosition.Center)
+      if (position == CameraPosition.Centered)
       {
           horizontalOffset = 0;
       }

@@ -19,7 +19,7 @@ public float cameraPanSpeed = 5.0f;
 
 public void SetCameraPosition(CameraPosition position) {
 
-    if (position == CameraPosition.Center) {
+    if (position == CameraPosition.Centered) {
         horizontalOffset = 0;
     }
     else if (position == CameraPosition.Left) {

@@ -23,7 +23,7 @@ namespace SA1 {
     	// Use this for initialization
     	void Start() {
     		controller = GetComponent<Controller2D>();
-    		collisionType = CollisionType.Enemy;
+    		collisionType = SA1.CollisionType.Enemy;
     	}
     
     	// Update is called once per frame
@@ -70,7 +70,7 @@ namespace SA1 {
     
     			// Checking the state makes this happen once; a second hit on a shell leaves it
     			// unchanged.
-    			if (Mathf.Abs(angle) < 40f && state == BigGoombaState.Default) {
+    			if (Mathf.Abs(angle) < 40f && state == BigGoombaState.Normal) {
     				state = BigGoombaState.InShell;
     				GetComponent<SpriteRenderer>().sprite = inShellSprite;
     

@@ -12,6 +12,35 @@ public class GroundGenerator : MonoBehaviour
         GroundGeneratorResult lastResult;
 
         public GroundGeneratorInfo info = new GroundGeneratorInfo();
+
+        void Update()
+        {
+            if (Regenerator<GroundGeneratorInfo>.Refresh(this, ref lastResult, info))
+            {
+                Rebuild();
+            }
+        }
+
+        /// <summary>
+        /// Lays out one tile per unit over width x height as children, the top row with tile 0
+        /// and the rows below with tile 1.
+        /// </summary>
+        void Rebuild()
+        {
+            for (int i = 0; i < transform.childCount; i++)
+            {
+                Destroy(transform.GetChild(i).gameObject);
+            }
+            for (int y = 0; y < info.height; y++)
+            {
+                for (int x = 0; x < info.width; x++)
+                {
+                    GameObject t = Instantiate(tile, transform.position + new Vector3(x, y, 0), Quaternion.identity) as GameObject;
+                    t.transform.parent = transform;
+                    t.GetComponent<GroundTileController>().SetTileIndex(y + 1 >= info.height ? 0 : 1);
+                }
+            }
+        }
 }
 
 [System.Serializable]

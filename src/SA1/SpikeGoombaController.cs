@@ -18,7 +18,7 @@ public class SpikeGoombaController : Enemy, ICollisionDirector, ICollisionType, 
 
 	public float spawnSpeed = 1.0f;
 
-	public CollisionType collisionType = CollisionType.Enemy;
+	public CollisionType collisionType = SA1.CollisionType.Enemy;
 
 	public float gravity = -30.0f;
 	public Vector2 velocity = new Vector2(0, 0);

@@ -15,7 +15,7 @@ public class StarController : Enemy, ICollisionDirector, ICollisionType, IActiva
 	public float spawnSpeed = 1.0f;
 	public float bounceSpeed = 1.0f;
 
-	public CollisionType collisionType = CollisionType.Enemy;
+	public CollisionType collisionType = SA1.CollisionType.Enemy;
 
 	public float gravity = -15.0f;
 	private Vector2 velocity = new Vector2(0, 0);
