@@ -46,7 +46,15 @@ public class Scene
         Host.SetPersistentDataPath(dataPath);
         UnityEngine.SceneManagement.SceneManager.LoadScene(sceneName);
         if (bare) return;
+        LayCamera();
+        GameObject canvas = LayState();
+        ui = canvas.AddComponent<UIGameSceneController>();
+        LayUI(canvas);
+    }
 
+    /// <summary>The main camera with FollowTarget, its edge colliders and bounds.</summary>
+    public void LayCamera()
+    {
         GameObject cam = Add("Main Camera", 0, 5, "MainCamera", "Default");
         camera = cam.AddComponent<Camera>();
         follow = cam.AddComponent<FollowTarget>();
@@ -56,11 +64,17 @@ public class Scene
         follow.RightCollider.transform.parent = cam.transform;
         follow.cameraMin = Add("CameraMin", -10, 0).transform;
         follow.cameraMax = Add("CameraMax", 200, 0).transform;
+    }
 
+    GameObject LayState()
+    {
         state = Add("GameState", 0, 0).AddComponent<GameState>();
         Add("EventSystem", 0, 0).AddComponent<EventSystem>();
-        GameObject canvas = Add("Canvas", 0, 0, "Untagged", "UI");
-        ui = canvas.AddComponent<UIGameSceneController>();
+        return Add("Canvas", 0, 0, "Untagged", "UI");
+    }
+
+    void LayUI(GameObject canvas)
+    {
         ui.pauseLayer = Child(canvas, "PauseLayer", false);
         ui.deathLayer = Child(canvas, "DeathLayer", false);
         ui.pauseBtn = Child(canvas, "PauseBtn", true);
