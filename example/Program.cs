@@ -24,9 +24,9 @@ static class Program
         return go;
     }
 
-    static GameObject Solid(string name, float x, float y, float w, float h, string tag = "Untagged")
+    static GameObject Solid(string name, float x, float y, float w, float h, string tag = "Untagged", string layer = "Ground")
     {
-        GameObject go = Make(name, x, y, tag);
+        GameObject go = Make(name, x, y, tag, layer);
         go.AddComponent<BoxCollider2D>().size = new Vector2(w, h);
         return go;
     }
@@ -53,8 +53,8 @@ static class Program
         GameObject cam = Make("Main Camera", 0, 5, "MainCamera", "Default");
         cam.AddComponent<Camera>();
         FollowTarget follow = cam.AddComponent<FollowTarget>();
-        follow.LeftCollider = Solid("LeftEdge", 0, 5, 1, 20).GetComponent<Collider2D>();
-        follow.RightCollider = Solid("RightEdge", 0, 5, 1, 20).GetComponent<Collider2D>();
+        follow.LeftCollider = Solid("LeftEdge", 0, 5, 1, 20, "Untagged", "CameraEdge").GetComponent<Collider2D>();
+        follow.RightCollider = Solid("RightEdge", 0, 5, 1, 20, "Untagged", "CameraEdge").GetComponent<Collider2D>();
         follow.LeftCollider.transform.parent = cam.transform;
         follow.RightCollider.transform.parent = cam.transform;
         follow.cameraMin = Make("CameraMin", -10, 0).transform;
@@ -99,7 +99,7 @@ static class Program
         Player player = playerGo.AddComponent<Player>();
         player.gravity = -30f;
         player.superSprite = new Sprite(1.6f, 2f);
-        player.GetComponent<Controller2D>().collisionMask = (1 << LayerMask.NameToLayer("Ground")) | (1 << LayerMask.NameToLayer("Enemy"));
+        player.GetComponent<Controller2D>().collisionMask = (1 << LayerMask.NameToLayer("Ground")) | (1 << LayerMask.NameToLayer("Enemy")) | (1 << LayerMask.NameToLayer("CameraEdge"));
         follow.target = playerGo.transform;
 
         // Unity wakes a scene's objects once they are all laid out.

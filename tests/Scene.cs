@@ -58,8 +58,8 @@ public class Scene
         GameObject cam = Add("Main Camera", 0, 5, "MainCamera", "Default");
         camera = cam.AddComponent<Camera>();
         follow = cam.AddComponent<FollowTarget>();
-        follow.LeftCollider = Box("LeftEdge", 0, 5, 1, 20).GetComponent<Collider2D>();
-        follow.RightCollider = Box("RightEdge", 0, 5, 1, 20).GetComponent<Collider2D>();
+        follow.LeftCollider = Box("LeftEdge", 0, 5, 1, 20, "Untagged", "CameraEdge").GetComponent<Collider2D>();
+        follow.RightCollider = Box("RightEdge", 0, 5, 1, 20, "Untagged", "CameraEdge").GetComponent<Collider2D>();
         follow.LeftCollider.transform.parent = cam.transform;
         follow.RightCollider.transform.parent = cam.transform;
         follow.cameraMin = Add("CameraMin", -10, 0).transform;
@@ -134,7 +134,7 @@ public class Scene
         go.AddComponent<SpriteRenderer>();
         go.AddComponent<Animator>();
         player = go.AddComponent<Player>();
-        player.GetComponent<Controller2D>().collisionMask = Solid;
+        player.GetComponent<Controller2D>().collisionMask = Solid | Mask("CameraEdge");
         player.superSprite = new Sprite(1.6f, 2f);
         player.deathSoundClip = Clip("death");
         player.jumpSoundClip = Clip("jump");
