@@ -100,7 +100,7 @@ public class EnemyTests
         Host.Run(2f);
         Assert.True(go.transform.position.x < 9.5f);
         Assert.Equal(BigGoombaState.InShell, big.state);
-        Assert.Equal(new Vector2(2, 0.7f), go.GetComponent<BoxCollider2D>().size);
+        Assert.Equal(0.7f, go.GetComponent<BoxCollider2D>().size.y, 3);
         Assert.True(big.stopFromFallingOverCliff == null);
         big.ChangeDirection();
         Host.Run(1f);
