@@ -45,7 +45,6 @@ public class BlockTests
         {
             zones[i] = scene.Add("Zone" + i, 0, 0).AddComponent<TriggerController>();
             zones[i].idString = "z" + i;
-            zones[i].entities = new List<GameObject>();
             zones[i].script = "SA1.MakeBricksFall";
         }
         BrickController brick = ScriptTests.Brick(scene, 0, 0);

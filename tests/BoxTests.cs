@@ -16,7 +16,6 @@ public class BoxTests
         box.normalSprite = new Sprite();
         box.emptySprite = new Sprite();
         box.brickedSprite = new Sprite();
-        box.trigger1 = "";
         return box;
     }
 
@@ -122,7 +121,6 @@ public class BoxTests
         var scene = new Scene();
         TriggerController zone = scene.Add("Zone", 0, 0).AddComponent<TriggerController>();
         zone.idString = "t1";
-        zone.entities = new List<GameObject>();
         BoxController box = Box(scene, 0, 0, BoxType.Normal);
         scene.Play();
         box.Deserialize(new List<object> { "box", 0, new List<object> { "pos", 150, 100 }, new List<object> { "type", 3 },

@@ -165,7 +165,9 @@ public class PlayerCloudsAndOtherScriptsTests
     {
         var scene = new Scene();
         Player player = scene.Player();
-        var logic = new GameObject("Logic").AddComponent<PlayerLogic>();
+        GameObject logicGo = new GameObject("Logic");
+        logicGo.AddComponent<CharacterController2D>();
+        var logic = logicGo.AddComponent<PlayerLogic>();
         var data = new List<object> { "player", 0, new List<object> { "pos", 100, 250 } };
         player.Deserialize(data);
         logic.Deserialize(data);

@@ -25,10 +25,7 @@ public class ScriptTests
         GameObject go = scene.Box("Brick", x, y, 1, 1, "Brick");
         go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
         go.AddComponent<SpriteRenderer>();
-        BrickController brick = go.AddComponent<BrickController>();
-        brick.triggerID = "";
-        brick.onBreakTriggerID = "";
-        return brick;
+        return go.AddComponent<BrickController>();
     }
 
     [Fact]

@@ -18,7 +18,6 @@ public class TriggerTests
         GameObject go = scene.Add("Trigger", 0, 0, "Untagged", "Trigger");
         go.AddComponent<BoxCollider2D>().isTrigger = true;
         TriggerController zone = go.AddComponent<TriggerController>();
-        zone.entities = new List<GameObject>();
         zone.Deserialize(new List<object> {
             "trigger", 1, Entry("pos", 200, 0), Entry("size", 50, 100), Entry("id", id), args,
             Entry("script", script), Entry("type", collisionType),

@@ -36,6 +36,21 @@ namespace UnityEngine
             return fields;
         }
 
+        // As Unity's serializer leaves them: a script's serialized strings, arrays and lists are
+        // empty, not null.
+        internal static void InitDefaults(object target)
+        {
+            if (target.GetType().Assembly == typeof(Object).Assembly) return;
+            foreach (FieldInfo f in Fields(target.GetType()))
+            {
+                Type t = f.FieldType;
+                if (f.GetValue(target) != null) continue;
+                if (t == typeof(string)) f.SetValue(target, "");
+                else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(target, Activator.CreateInstance(t));
+            }
+        }
+
         static bool Serializable(Type t)
         {
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;

@@ -128,6 +128,7 @@ namespace UnityEngine
                 if (GetComponent(req.type) == null) AddComponent(req.type);
             }
             Component c = (Component)Activator.CreateInstance(type, true);
+            Serialization.InitDefaults(c);
             Attach(c);
             if (inScene && activeInHierarchy) World.Awaken(c);
             return c;
