@@ -56,11 +56,6 @@ namespace UnityEngine
             return World.Instantiate(original, position, rotation);
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)World.Instantiate(original, null, null);
-        }
-
         public static T FindObjectOfType<T>() where T : Object
         {
             return (T)World.FindObjectsOfType(typeof(T)).FirstOrDefault();
@@ -273,8 +268,6 @@ namespace UnityEngine
                     World.Send(mb, value ? "OnEnable" : "OnDisable");
             }
         }
-
-        public bool isActiveAndEnabled { get { return enabledState && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -323,9 +316,7 @@ namespace UnityEngine
         internal bool done;
     }
 
-    public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }

@@ -12,11 +12,7 @@ namespace UnityEngine
         public static float timeScale = 1f;
     }
 
-    public enum KeyCode
-    {
-        None, Space, Alpha1, Alpha2, UpArrow, DownArrow, RightArrow, LeftArrow, Escape, Return,
-        Mouse0, Mouse1, Mouse2
-    }
+    public enum KeyCode { None, Alpha2, UpArrow, DownArrow, RightArrow, LeftArrow, Mouse0 }
 
     public static class Input
     {
@@ -186,10 +182,8 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool mute;
-        public float volume = 1f;
 
         public void Play() { Host.PlayedClips.Add(clip); }
-        public void PlayOneShot(AudioClip clip) { Host.PlayedClips.Add(clip); }
         public void PlayOneShot(AudioClip clip, float volumeScale) { Host.PlayedClips.Add(clip); }
     }
 

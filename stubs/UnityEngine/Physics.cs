@@ -83,7 +83,7 @@ namespace UnityEngine
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size = Vector2.one;
+        public Vector2 size = new Vector2(1, 1);
         protected override Vector2 LocalSize { get { return size; } }
     }
 
@@ -97,7 +97,6 @@ namespace UnityEngine
     {
         public Collider2D collider;
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
     }
 
     public struct RaycastHit2D

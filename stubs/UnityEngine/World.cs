@@ -366,13 +366,12 @@ namespace UnityEngine
     public static class Host
     {
         public static readonly List<string> Logs = new List<string>();
-        public static readonly List<Exception> Exceptions = new List<Exception>();
         public static readonly List<AudioClip> PlayedClips = new List<AudioClip>();
         public static readonly List<KeyValuePair<string, IDictionary<string, object>>> AnalyticsEvents = new List<KeyValuePair<string, IDictionary<string, object>>>();
 
         internal static void Report(Exception e)
         {
-            Exceptions.Add(e);
+            Logs.Add("Exception: " + e);
             Console.Error.WriteLine(e);
         }
 
@@ -385,7 +384,6 @@ namespace UnityEngine
             Screen.width = 1920;
             Screen.height = 1080;
             Logs.Clear();
-            Exceptions.Clear();
             PlayedClips.Clear();
             AnalyticsEvents.Clear();
         }
