@@ -39,7 +39,6 @@ static class Program
         return go;
     }
 
-    const float PlanTime = 2.45f;
     static void Main(string[] args)
     {
         string saveFolder = args.Length > 0 ? args[0] : Path.Combine(Path.GetTempPath(), "sa1-example");
@@ -113,11 +112,12 @@ static class Program
         bool brickBroken = false, boxEmptied = false, mushroomSeen = false, super = false, dead = false;
         Action<string> say = s => Console.WriteLine(string.Format("[{0,5:F2}s] {1}", t, s));
 
-        // The script: jump into the brick, walk under the box and jump into it, then follow what
-        // comes out to the right.
+        // The script: jump into the brick, run under the box and jump into it, wait for what comes
+        // out, then run right. Each entry holds its keys until the given time.
         (float until, KeyCode[] keys)[] plan = {
             (0.5f, new KeyCode[0]), (1.0f, new[] { KeyCode.UpArrow }), (1.6f, new KeyCode[0]),
-            (PlanTime, new[] { KeyCode.RightArrow }), (PlanTime + 0.4f, new[] { KeyCode.RightArrow, KeyCode.UpArrow }), (8f, new KeyCode[0]), (14f, new[] { KeyCode.RightArrow })
+            (2.45f, new[] { KeyCode.RightArrow }), (2.85f, new[] { KeyCode.RightArrow, KeyCode.UpArrow }),
+            (8f, new KeyCode[0]), (14f, new[] { KeyCode.RightArrow })
         };
         while (t < 16f && !ui.deathLayer.activeSelf)
         {
