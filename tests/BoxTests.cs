@@ -6,7 +6,7 @@ using Xunit;
 
 public class BoxTests
 {
-    public static BoxController Box(Scene scene, float x, float y, BoxType type)
+    internal static BoxController Box(Scene scene, float x, float y, BoxType type)
     {
         GameObject go = scene.Add("Box", x, y, "Box");
         go.AddComponent<BoxCollider2D>().offset = new Vector2(0.5f, 0.5f);

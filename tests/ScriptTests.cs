@@ -9,7 +9,7 @@ public class ScriptTests
 {
     /// <summary>Pulls a zone whose script is T, as a trigger set up in the level does, and lets
     /// the script start.</summary>
-    public static void Fire<T>(GameObject triggering, List<GameObject> entities, params string[] args) where T : TriggeredScript
+    internal static void Fire<T>(GameObject triggering, List<GameObject> entities, params string[] args) where T : TriggeredScript
     {
         TriggerController zone = new GameObject("Zone").AddComponent<TriggerController>();
         zone.script = typeof(T).FullName;
@@ -20,7 +20,7 @@ public class ScriptTests
         Host.Step();
     }
 
-    public static BrickController Brick(Scene scene, float x, float y)
+    internal static BrickController Brick(Scene scene, float x, float y)
     {
         GameObject go = scene.Box("Brick", x, y, 1, 1, "Brick");
         go.AddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
