@@ -145,7 +145,6 @@ public class CameraAndAreaTests
         SFXPlayer.Play(clip);
         SFXPlayer.Play(null, 1f);
         Assert.Equal(new[] { clip }, Host.PlayedClips);
-        AudioSource first = Object.FindObjectOfType<AudioSource>(); // the music player comes first
         scene.state.gameData.SFX = false;
         SFXPlayer.Play(clip, 0.5f);
         Assert.Single(Host.PlayedClips);

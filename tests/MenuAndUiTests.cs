@@ -167,9 +167,9 @@ public class MenuAndUiTests
         Assert.False(scene.ui.pauseBtn.activeSelf);
         Assert.False(scene.ui.leftArrow.activeSelf || scene.ui.rightArrow.activeSelf || scene.ui.upArrow.activeSelf || scene.ui.downArrow.activeSelf);
         Host.Run(0.75f);
-        Assert.DoesNotContain("cache 8", Appodeal.calls);
+        Assert.DoesNotContain("cache 2", Appodeal.calls);
         Host.Run(0.1f);
-        Assert.Contains("cache 8", Appodeal.calls);
+        Assert.Contains("cache 2", Appodeal.calls);
         Assert.False(scene.ui.deathLayer.activeSelf);
         Host.Run(0.2f);
         Assert.True(scene.ui.deathLayer.activeSelf);
@@ -238,7 +238,7 @@ public class MenuAndUiTests
         var scene = new Scene();
         scene.Play();
         scene.state.ShowAD();
-        Assert.Contains("cache 8", Appodeal.calls);
+        Assert.Contains("cache 2", Appodeal.calls);
         Appodeal.loaded = Appodeal.BANNER_BOTTOM | Appodeal.INTERSTITIAL;
         scene.state.ShowAD();
         Assert.True(Appodeal.bannerShown);

@@ -43,7 +43,6 @@ namespace SA1
             raycastOrigins.bottomLeft = min;
             raycastOrigins.bottomRight = new Vector2(max.x, min.y);
             raycastOrigins.topLeft = new Vector2(min.x, max.y);
-            raycastOrigins.topRight = max;
         }
 
         /// <summary>
@@ -68,7 +67,7 @@ namespace SA1
 
         public struct RaycastOrigins
         {
-            public Vector2 topLeft, topRight;
+            public Vector2 topLeft;
             public Vector2 bottomLeft, bottomRight;
         }
     }

@@ -10,10 +10,10 @@ namespace AppodealAds.Unity.Api
 	public class Appodeal
 	{
 		public const int INTERSTITIAL = 1;
-		public const int BANNER_BOTTOM = 8;
-		public const int BANNER_VIEW = 64;
+		public const int BANNER_BOTTOM = 2;
+		public const int BANNER_VIEW = 4;
 
-		public enum LogLevel { None, Debug, Verbose }
+		public enum LogLevel { None }
 
 		/// <summary>The ad types a test has marked loaded; no ad loads by itself.</summary>
 		public static int loaded;

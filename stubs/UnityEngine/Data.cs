@@ -90,7 +90,7 @@ namespace UnityEngine
 
         internal static void Apply(JsonElement e, object target, Func<JsonElement, Type, object> reference)
         {
-            if (e.ValueKind != JsonValueKind.Object) throw new ArgumentException("JSON must represent an object type.");
+            if (e.ValueKind != JsonValueKind.Object) throw new ArgumentException("The JSON text is not an object");
             foreach (FieldInfo f in Fields(target.GetType()))
                 if (e.TryGetProperty(f.Name, out JsonElement value))
                     f.SetValue(target, Read(value, f.FieldType, f.GetValue(target), reference));
@@ -151,7 +151,7 @@ namespace UnityEngine
             }
             catch (JsonException e)
             {
-                throw new ArgumentException("JSON parse error: " + e.Message);
+                throw new ArgumentException("Malformed JSON: " + e.Message);
             }
             using (doc) Serialization.Apply(doc.RootElement, objectToOverwrite, null);
         }

@@ -19,22 +19,18 @@ namespace UnityEngine
 
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
 
+        // The unsigned angle in degrees between the two directions, from their cross and dot products.
         public static float Angle(Vector2 from, Vector2 to)
         {
-            float d = from.magnitude * to.magnitude;
-            if (d < 1e-15f) return 0f;
-            float cos = Mathf.Clamp((from.x * to.x + from.y * to.y) / d, -1f, 1f);
-            return (float)(Math.Acos(cos) * 180.0 / Math.PI);
+            double cross = from.x * to.y - from.y * to.x, dot = from.x * to.x + from.y * to.y;
+            return (float)Math.Abs(Math.Atan2(cross, dot) * 180.0 / Math.PI);
         }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
         public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
         public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-        public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
         public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
-        public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).magnitude < 1e-5f; }
-        public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
 
@@ -64,9 +60,9 @@ namespace UnityEngine
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
         public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
         public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
-        public static Vector3 operator *(float d, Vector3 a) { return new Vector3(a.x * d, a.y * d, a.z * d); }
         public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
-        public static bool operator ==(Vector3 a, Vector3 b) { Vector3 d = a - b; return d.x * d.x + d.y * d.y + d.z * d.z < 1e-10f; }
+        // Equal when each coordinate is within a hundred-thousandth.
+        public static bool operator ==(Vector3 a, Vector3 b) { return Math.Abs(a.x - b.x) <= 1e-5f && Math.Abs(a.y - b.y) <= 1e-5f && Math.Abs(a.z - b.z) <= 1e-5f; }
         public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
 
         public override bool Equals(object other) { return other is Vector3 v && x == v.x && y == v.y && z == v.z; }
@@ -150,8 +146,6 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float Epsilon = 1.401298E-45f;
-
         public static float Abs(float f) { return Math.Abs(f); }
         public static float Max(float a, float b) { return a > b ? a : b; }
         public static float Min(float a, float b) { return a < b ? a : b; }
@@ -164,33 +158,34 @@ namespace UnityEngine
         public static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 
+        // Equal to within a millionth of the larger of the two.
         public static bool Approximately(float a, float b)
         {
-            return Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
+            return Math.Abs(a - b) <= 1e-6f * Math.Max(Math.Abs(a), Math.Abs(b));
         }
 
-        // A critically damped spring towards target, its speed capped at maxSpeed.
+        // Moves current towards target as a critically damped spring of rate w = 2 / smoothTime, by
+        // the spring's exact motion over this frame: offset x(t) = (x0 + (v0 + w x0) t) e^(-w t).
+        // A spring that chases a goal at speed u lags it by 2u / w, so holding the goal within
+        // 2 maxSpeed / w of current keeps the speed under maxSpeed. It stops at the target rather
+        // than pass it.
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed)
         {
-            float deltaTime = Time.deltaTime;
-            smoothTime = Max(0.0001f, smoothTime);
-            float omega = 2f / smoothTime;
-            float x = omega * deltaTime;
-            float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            float change = current - target;
-            float originalTo = target;
-            float maxChange = maxSpeed * smoothTime;
-            change = Clamp(change, -maxChange, maxChange);
-            target = current - change;
-            float temp = (currentVelocity + omega * change) * deltaTime;
-            currentVelocity = (currentVelocity - omega * temp) * exp;
-            float output = target + (change + temp) * exp;
-            if (originalTo - current > 0f == output > originalTo)
+            double dt = Time.deltaTime;
+            if (dt <= 0) return current;
+            double w = 2.0 / Math.Max(smoothTime, 1e-4f);
+            double lag = 2.0 * maxSpeed / w;
+            double x0 = Math.Max(-lag, Math.Min(lag, current - target));
+            double k = (currentVelocity + w * x0) * dt;
+            double fade = Math.Exp(-w * dt);
+            double next = current - x0 + (x0 + k) * fade;
+            currentVelocity = (float)((currentVelocity - w * k) * fade);
+            if ((next - target) * (current - target) < 0)
             {
-                output = originalTo;
-                currentVelocity = deltaTime > 0f ? (output - originalTo) / deltaTime : 0f;
+                currentVelocity = 0;
+                return target;
             }
-            return output;
+            return (float)next;
         }
     }
 

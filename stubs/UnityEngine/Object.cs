@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.dll): objects, game objects, components, transforms and
 // behaviours, with Unity's "fake null". Plain code with only the members the game's scripts call;
-// the frames are driven by Host (Host.cs).
+// the frames are driven by Host (World.cs).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -85,7 +85,7 @@ namespace UnityEngine
         public int layer;
         public Transform transform { get; private set; }
 
-        public GameObject() : this("New Game Object") { }
+        public GameObject() : this("") { }
 
         public GameObject(string name) : this(name, true) { }
 
@@ -176,7 +176,6 @@ namespace UnityEngine
         public override string name { get { return owner.name; } set { owner.name = value; } }
 
         public T GetComponent<T>() { return owner.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return owner.GetComponent(type); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return owner.GetComponentsInChildren<T>(includeInactive); }
         public bool CompareTag(string tag) { return owner.tag == tag; }
     }

@@ -12,7 +12,7 @@ namespace UnityEngine
         public static float timeScale = 1f;
     }
 
-    public enum KeyCode { None, Alpha2, UpArrow, DownArrow, RightArrow, LeftArrow, Mouse0 }
+    public enum KeyCode { Alpha2, UpArrow, DownArrow, RightArrow, LeftArrow, Mouse0 }
 
     public static class Input
     {
@@ -58,7 +58,7 @@ namespace UnityEngine
         {
             if (axisName == "Horizontal") return (GetKey(KeyCode.RightArrow) ? 1f : 0f) - (GetKey(KeyCode.LeftArrow) ? 1f : 0f);
             if (axisName == "Vertical") return (GetKey(KeyCode.UpArrow) ? 1f : 0f) - (GetKey(KeyCode.DownArrow) ? 1f : 0f);
-            throw new ArgumentException("Input Axis " + axisName + " is not setup.");
+            throw new ArgumentException("No input axis is named " + axisName);
         }
     }
 

@@ -183,7 +183,7 @@ namespace UnityEngine
         internal static Object Instantiate(Object original, Vector3? position, Quaternion? rotation)
         {
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source == null) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (source == null) throw new ArgumentException("Instantiate was given no object");
             var map = new Dictionary<Object, Object>();
             GameObject clone = CloneTree(source, null, map);
             clone.name = source.name + "(Clone)";
