@@ -268,6 +268,10 @@ public class MenuAndUiTests
         scene.Play();
         scene.state.deaths[0] = 3;
         scene.state.currentLevel = 2;
+        Host.Run(1f);
+        Appodeal.loaded = Appodeal.INTERSTITIAL;
+        for (int i = 0; i < 5; i++) scene.state.ShowAD();
+        Host.Run(0.5f);
         Host.SendApplicationPause(false);
         Assert.Empty(Host.AnalyticsEvents);
         Host.SendApplicationPause(true);
@@ -275,5 +279,7 @@ public class MenuAndUiTests
         Assert.Equal("ApplicationPaused", e.Key);
         Assert.Equal(3, e.Value["L1_deaths"]);
         Assert.Equal(2, e.Value["level"]);
+        Assert.Equal(1, e.Value["ads"]);
+        Assert.Equal(0.5f, (float)e.Value["TimeSinceLastAD"], 3);
     }
 }

@@ -211,6 +211,8 @@ public class GameState : MonoBehaviour, IInterstitialAdListener, IBannerAdListen
             if (deathsSinceLastAD >= ADInterval) {
                 if (Appodeal.canShow(Appodeal.INTERSTITIAL)) {
                     deathsSinceLastAD = 0;
+                    ads += 1;
+                    timeSinceLastAD = 0;
                     Appodeal.show(Appodeal.INTERSTITIAL);
                 } else {
                     Appodeal.cache(Appodeal.INTERSTITIAL);
