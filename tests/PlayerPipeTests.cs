@@ -184,7 +184,7 @@ public class PlayerCloudsAndOtherScriptsTests
         GameObject go = scene.Add("Player", 0, 0.5f, "Player", "Player");
         go.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 1);
         CharacterController2D controller = go.AddComponent<CharacterController2D>();
-        controller.platformMask = Scene.Mask("Ground");
+        controller.platformMask = Scene.Mask("Ground", "OneWay");
         controller.oneWayPlatformMask = Scene.Mask("OneWay");
         Animator animator = go.AddComponent<Animator>();
         go.AddComponent<PlayerLogic>();
