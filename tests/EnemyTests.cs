@@ -132,7 +132,6 @@ public class EnemyTests
         scene.Ground(-20, 6);
         scene.Player(-10);
         GameObject purple = scene.Prefab("SA_1/PurpleMushroom", 0, 0.45f);
-        purple.GetComponent<PurpleMushroomController>().spawnSound = Scene.Clip("spawn");
         purple.GetComponent<PurpleMushroomController>().direction = 1;
         GameObject star = scene.Prefab("SA_1/Starman", -3, 2f);
         star.GetComponent<StarController>().bounceSpeed = 10f;
@@ -148,7 +147,6 @@ public class EnemyTests
         scene = new Scene();
         scene.Ground();
         GameObject offScreen = scene.Prefab("SA_1/PurpleMushroom", -20, 0.45f);
-        offScreen.GetComponent<PurpleMushroomController>().spawnSound = Scene.Clip("spawn");
         GameObject starman = scene.Prefab("SA_1/Starman", 4, 0.45f);
         scene.Player();
         scene.Play(2);
