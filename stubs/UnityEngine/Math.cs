@@ -161,7 +161,7 @@ namespace UnityEngine
         // Equal to within a millionth of the larger of the two.
         public static bool Approximately(float a, float b)
         {
-            return Math.Abs(a - b) <= 1e-6f * Math.Max(Math.Abs(a), Math.Abs(b));
+            return Abs(a - b) <= 1e-6f * Max(Abs(a), Abs(b));
         }
 
         // Moves current towards target as a critically damped spring of rate w = 2 / smoothTime, by
@@ -171,21 +171,21 @@ namespace UnityEngine
         // than pass it.
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed)
         {
-            double dt = Time.deltaTime;
-            if (dt <= 0) return current;
-            double w = 2.0 / Math.Max(smoothTime, 1e-4f);
-            double lag = 2.0 * maxSpeed / w;
-            double x0 = Math.Max(-lag, Math.Min(lag, current - target));
-            double k = (currentVelocity + w * x0) * dt;
-            double fade = Math.Exp(-w * dt);
-            double next = current - x0 + (x0 + k) * fade;
-            currentVelocity = (float)((currentVelocity - w * k) * fade);
-            if ((next - target) * (current - target) < 0)
+            float dt = Time.deltaTime;
+            if (dt <= 0f) return current;
+            float w = 2f / Max(smoothTime, 1e-4f);
+            float lag = 2f * maxSpeed / w;
+            float x0 = Clamp(current - target, -lag, lag);
+            float k = (currentVelocity + w * x0) * dt;
+            float fade = (float)Math.Exp(-w * dt);
+            float next = current - x0 + (x0 + k) * fade;
+            currentVelocity = (currentVelocity - w * k) * fade;
+            if ((next - target) * (current - target) < 0f)
             {
-                currentVelocity = 0;
+                currentVelocity = 0f;
                 return target;
             }
-            return (float)next;
+            return next;
         }
     }
 
