@@ -130,10 +130,11 @@ public class CameraAndAreaTests
         clouds.OnSwitchToArea();
         Assert.Equal(new Vector3(50, 15, 0), player.transform.position);
         Assert.Same(clouds.cameraMax, scene.follow.cameraMax);
+        player.ignoreInput = true;
         clouds.SwitchArea();
         Assert.Equal(new Vector3(70, 1, 0), player.transform.position);
         Assert.Same(under.cameraMax, scene.follow.cameraMax);
-        Assert.True(player.ignoreInput);
+        Assert.False(player.ignoreInput);
     }
 
     [Fact]

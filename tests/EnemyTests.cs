@@ -169,7 +169,10 @@ public class EnemyTests
             goomba.speed = stomp ? 0f : -10f;
             Player player = scene.Player(4, stomp ? 0.9f : 0);
             if (!stomp) player.transform.position = new Vector3(0, 0.5f, 0);
+            // The stomp also bounces in a scene without the on-screen controls.
+            scene.ui.enabled = !stomp;
             scene.Play(30);
+            Assert.DoesNotContain(Host.Logs, l => l.StartsWith("Exception"));
             Assert.Equal(stomp, rocket == null);
             Assert.Equal(stomp ? 5 : 4, scene.state.currentSlot.lives);
         }

@@ -119,12 +119,17 @@ public class MenuAndUiTests
         Assert.Equal(2, state.currentSlot.level);
         Assert.Equal("Level_1_2", SceneManager.GetActiveScene().name);
 
-        Assert.Equal("Level_3_1", state.SceneForLevel(4));
         Assert.Equal("MainMenu", state.SceneForLevel(5));
         state.restartFromCheckpoint = true;
         state.RestartLevel();
         Assert.Equal("Level_1_2", SceneManager.GetActiveScene().name);
         Assert.True(state.restartFromCheckpoint);
+
+        // Finishing 2-2 completes the slot and goes back to the menu.
+        state.currentLevel = 3;
+        state.RunNextLevel();
+        Assert.Equal("Complete!", state.currentSlot.LevelDescription());
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
     }
 
     [Fact]

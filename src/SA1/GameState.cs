@@ -307,7 +307,7 @@ public class GameState : MonoBehaviour, IInterstitialAdListener, IBannerAdListen
                 case 1: scene = "Level_1_2"; break;
                 case 2: scene = "Level_2_1"; break;
                 case 3: scene = "Level_2_2"; break;
-                case 4: scene = "Level_3_1"; break;
+                case 4: scene = "MainMenu"; break;
                 default:
                     scene = "MainMenu";
                     break;

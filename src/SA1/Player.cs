@@ -165,13 +165,13 @@ namespace SA1
         }
 
         /// <summary>
-        /// Held-up check used for bounces. It reads UIGameSceneController.instance with no null
-        /// check, unlike InputState.
+        /// Held-up check used for bounces. The on-screen button counts only when the UI controller
+        /// exists, as in InputState.
         /// </summary>
         bool RawInputUp()
         {
             UIGameSceneController controls = UIGameSceneController.instance;
-            return controls.rawInputUp || Input.GetKey(KeyCode.UpArrow);
+            return (controls != null && controls.rawInputUp) || Input.GetKey(KeyCode.UpArrow);
         }
 
         /// <summary>

@@ -44,7 +44,7 @@ public class SwitchToCloudArea : MonoBehaviour, IAreaSwitcher {
 		follow.ComputeBoundaries();
 
 		// We hacked it so the player won't have any bounds in the cloud area. We need to reenable this here.
-		player.GetComponent<Player>().ignoreInput = true;
+		player.GetComponent<Player>().ignoreInput = false;
 		player.GetComponent<Player>().dontCallMoveOnController = false;
 	}
 
