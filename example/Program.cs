@@ -75,6 +75,7 @@ static class Program
         ui.downArrow = Child(canvas, "Down", false);
         ui.leftButton = ui.leftArrow.AddComponent<Image>();
         ui.rightButton = ui.rightArrow.AddComponent<Image>();
+        ui.sfxBtnIcon = Child(canvas, "SFX", true).AddComponent<Image>();
         ui.BGMPlayer = canvas.AddComponent<AudioSource>();
 
         // The level: ground, a brick over the start, a box holding a red mushroom, a goomba.

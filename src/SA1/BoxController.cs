@@ -74,11 +74,10 @@ namespace SA1
                     // + 0.3 = 2.8.
                     float calcY = playerPos.y + player.GetComponent<BoxCollider2D>().size.y / 2f + 0.3f;
                     playerPos.y = Mathf.Max(this.transform.position.y, calcY);
-                    // The box is moved to calcY itself, so it can end up lower than where it
-                    // started.
+                    // The box never ends up lower than where it started.
                     this.transform.position = new Vector3 (
                         this.transform.position.x,
-                        calcY,
+                        playerPos.y,
                         this.transform.position.z
                     );
                     break;

@@ -45,6 +45,9 @@ namespace SA1 {
     	}
     
     	public void Explode() {
+    		if (destroyed) {
+    			return;
+    		}
     		SFXPlayer.Play(breakSound, 1f);
     		destroyed = true;
     		AddBrickParts();

@@ -22,6 +22,7 @@ namespace SA1 {
 			if (!playerGrab) {
 				player.dontCallMoveOnController = true;
 				player.ignoreInput = true;
+				playerGrab = true;
 				StartCoroutine ("GrabAndThrowPlayer", player);
 			}
 		}

@@ -160,7 +160,7 @@ namespace SA1
             }
 
             // Vertically moving platform
-            if (velocity.y > 0) {
+            if (velocity.y != 0) {
                 float rayLength = Mathf.Abs(velocity.y) + skinWidth;
 
                 for (int i = 0; i < verticalRayCount; i++) {

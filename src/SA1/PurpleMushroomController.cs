@@ -120,6 +120,7 @@ namespace SA1
 
         void FinishedSpawning()
         {
+            velocity.y = 0;
             spawnBoxCollider = null;
             GetComponent<SpriteRenderer>().sortingLayerName = "Enemies";
         }

@@ -93,6 +93,7 @@ namespace SA1
         /// Out of the box it walks right, as the other goombas do.
         /// </summary>
         private void FinishedSpawning() {
+            velocity.y = 0f;
             spawnBoxCollider = null;
             direction = 1;
             GetComponent<SpriteRenderer>().sortingLayerName = "Enemies";

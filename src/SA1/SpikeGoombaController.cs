@@ -206,6 +206,7 @@ public class SpikeGoombaController : Enemy, ICollisionDirector, ICollisionType, 
 	}
 
 	private void FinishedSpawning() {
+		velocity.y = 0;
 		spawnBoxCollider = null;
 		GetComponent<SpriteRenderer>().sortingLayerName = "Enemies";
 	}

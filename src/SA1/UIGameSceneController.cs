@@ -51,6 +51,7 @@ namespace SA1 {
 			instance = this;
 			// Music follows the SFX flag: SFX off means background music muted.
 			BGMPlayer.mute = !GameState.instance.gameData.SFX;
+			RefreshSFXIcon();
 		}
 
 		
@@ -169,8 +170,6 @@ namespace SA1 {
 		public void SFXToggle() {
 			GameState.instance.gameData.SFX = !GameState.instance.gameData.SFX;
 			this.BGMPlayer.mute = !GameState.instance.gameData.SFX;
-			// The icon is refreshed only on toggle, not in Start, so it shows whatever sprite the
-			// scene was saved with until first toggled.
 			RefreshSFXIcon();
 		}
 
