@@ -168,7 +168,7 @@ public class PlayerLogic : MonoBehaviour, IDeserializable
         int x = Convert.ToInt32(transform[1]);
         int y = Convert.ToInt32(transform[2]);
         Debug.Log("(" + x + "," + y + ")");
-        this.transform.position = new Vector3((float)x / 50.0f, (float)y / 50.0f, 0);
+        this.transform.position = new Vector3(x / 50.0f, y / 50.0f, 0);
     }
 
 

@@ -89,7 +89,7 @@ public class PortalController : MonoBehaviour, IDeserializable
         List<object> transform = serializedData[2] as List<object>;
         int x = Convert.ToInt32(transform[1]);
         int y = Convert.ToInt32(transform[2]);
-        this.transform.position = new Vector3((float)x / 50.0f, (float)y / 50.0f, 0);
+        this.transform.position = new Vector3(x / 50.0f, y / 50.0f, 0);
 
         // Element 3, index 1 holds the portal type as an integer. It is cast with no range check.
         List<object> type = serializedData[3] as List<object>;

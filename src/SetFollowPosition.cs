@@ -1,5 +1,4 @@
 using UnityEngine;
-using System;
 
 public class SetFollowPosition : TriggeredScript {
 
@@ -9,7 +8,7 @@ public class SetFollowPosition : TriggeredScript {
 		// leave the camera as it is.
 		string pos = "middle";
 		if (this.argumentValues.Count > 0) {
-			pos = Convert.ToString(this.argumentValues[0]);
+			pos = this.argumentValues[0];
 		}
 		// Matching is exact and case-sensitive.
 		if (pos == "middle") {

@@ -22,7 +22,7 @@ public class SpikesController : MonoBehaviour, IDeserializable {
 		int xPos = Convert.ToInt32(posData[1]);
 		int yPos = Convert.ToInt32(posData[2]);
 		// Stored units are 50 per world unit; x 150, y 100 gives position (3, 2).
-		this.transform.position = new Vector3(((float)xPos) / 50.0f, ((float) yPos) / 50.0f, 0.0f);
+		this.transform.position = new Vector3(xPos / 50.0f, yPos / 50.0f, 0.0f);
 
 		// angle
 		List<object> angleData = serializedData[4] as List<object>;

@@ -261,8 +261,8 @@ namespace SA1
             // optional.
             List<object> position = serializedData[2] as List<object>;
 
-            int x = (int) System.Convert.ToInt32(position[1]);
-            int y = (int) System.Convert.ToInt32(position[2]);
+            int x = System.Convert.ToInt32(position[1]);
+            int y = System.Convert.ToInt32(position[2]);
             // Level coordinates are stored in units of 1/50 world unit, so x = 150 places the box
             // at 3.0.
             this.transform.position = new Vector3(x / 50f, y / 50f, 0f);

@@ -203,7 +203,6 @@ namespace SA1
             // player input and returns early.
             if (ignoreInput)
             {
-                float Vx = velocity.x;
                 if (isDead)
                 {
                     // Double gravity during the death hop, so the 15 units/s launch from Die falls
@@ -225,7 +224,6 @@ namespace SA1
                 else if (goingToClouds)
                 {
                     velocity.y = 10;
-                    velocity.x = Vx;
                     // The cloud transition starts once y passes 10 and runs only one time, because
                     // both flags are cleared first.
                     if (transform.position.y > 10)

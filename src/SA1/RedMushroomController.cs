@@ -179,7 +179,7 @@ namespace SA1
             List<object> transform = serializedData[2] as List<object>;
             int x = Convert.ToInt32(transform[1]);
             int y = Convert.ToInt32(transform[2]);
-            this.transform.position = new Vector3((float)x / 50.0f, (float)y / 50.0f, 0);
+            this.transform.position = new Vector3(x / 50.0f, y / 50.0f, 0);
         }
 
         /// <summary>

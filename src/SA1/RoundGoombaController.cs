@@ -205,8 +205,8 @@ namespace SA1
         public void Deserialize(List<object> serializedData) {
             List<object> position = serializedData[2] as List<object>;
 
-            int x = (int) System.Convert.ToInt32(position[1]);
-            int y = (int) System.Convert.ToInt32(position[2]);
+            int x = System.Convert.ToInt32(position[1]);
+            int y = System.Convert.ToInt32(position[2]);
             this.transform.position = new Vector3(x / 50f, y / 50f, 0f);
 
             List<object> props = serializedData[3] as List<object>;
