@@ -164,9 +164,9 @@ public class PlayerLogic : MonoBehaviour, IDeserializable
         Debug.Log("Will deserialize.");
         // Element 2 holds x at index 1 and y at index 2 in level units; dividing by 50 gives world
         // units, so (100, 250) becomes (2, 5).
-        List<object> transform = serializedData[2] as List<object>;
-        int x = Convert.ToInt32(transform[1]);
-        int y = Convert.ToInt32(transform[2]);
+        List<object> position = serializedData[2] as List<object>;
+        int x = Convert.ToInt32(position[1]);
+        int y = Convert.ToInt32(position[2]);
         Debug.Log("(" + x + "," + y + ")");
         this.transform.position = new Vector3(x / 50.0f, y / 50.0f, 0);
     }

@@ -86,13 +86,13 @@ public class PortalController : MonoBehaviour, IDeserializable
     {
         // Same position layout as the other level objects: element 2, indices 1 and 2, divided by
         // 50.
-        List<object> transform = serializedData[2] as List<object>;
-        int x = Convert.ToInt32(transform[1]);
-        int y = Convert.ToInt32(transform[2]);
+        List<object> position = serializedData[2] as List<object>;
+        int x = Convert.ToInt32(position[1]);
+        int y = Convert.ToInt32(position[2]);
         this.transform.position = new Vector3(x / 50.0f, y / 50.0f, 0);
 
         // Element 3, index 1 holds the portal type as an integer. It is cast with no range check.
-        List<object> type = serializedData[3] as List<object>;
-        this.type = (PortalType)Convert.ToInt32(type[1]);
+        List<object> typeData = serializedData[3] as List<object>;
+        this.type = (PortalType)Convert.ToInt32(typeData[1]);
     }
 }

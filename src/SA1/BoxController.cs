@@ -307,14 +307,13 @@ namespace SA1
             GameObject.Destroy(this.gameObject);
             for (int i = 0; i < 4; i++) {
                 GameObject brickPart = GameObject.Instantiate (Resources.Load ("Prefabs/BrickPart", typeof (GameObject)), this.transform.position, Quaternion.identity) as GameObject;
-                float ved = Random.Range(4.5f, 6.5f);
-                float hed = Random.Range(4.5f, 6.5f);
-                float hsign = Mathf.Sign(Random.Range(-1f, 1f));
+                float speedX = Random.Range(4.5f, 6.5f);
+                float speedY = Random.Range(4.5f, 6.5f);
+                float direction = Mathf.Sign(Random.Range(-1f, 1f));
                 var controller = brickPart.GetComponent<BrickPartController>();
-                // The first random value is the horizontal speed and the second the vertical one.
                 // Each piece flies left or right at random at 4.5 to 6.5 units per second and goes
                 // up at the same range.
-                controller.velocity = new Vector2(hsign * ved, hed);
+                controller.velocity = new Vector2(direction * speedX, speedY);
                 controller.tileset = UIGameSceneController.instance.tileset;
             }
         }

@@ -16,9 +16,9 @@ public class FlagLaser : MonoBehaviour
     void Update()
     {
         // Velocity is in units per second, so the step is scaled by frame time before translating.
-        float posY = velocity.y * Time.deltaTime;
-        float posX = velocity.x * Time.deltaTime;
-        transform.Translate (new Vector3 (posX, posY, 0));
+        float dy = velocity.y * Time.deltaTime;
+        float dx = velocity.x * Time.deltaTime;
+        transform.Translate (new Vector3 (dx, dy, 0));
 
 
         // Self-destructs after ttl seconds so stray shots never pile up in the scene.

@@ -31,11 +31,11 @@ namespace SA1
                 // Each piece flies left or right at 4.5 to 6.5 units/s and rises at 4.5 to 6.5
                 // units/s. The tileset is passed on so the debris matches the tile.
                 GameObject p = Instantiate(Resources.Load("Prefabs/BrickPart", typeof(GameObject)), transform.position, Quaternion.identity) as GameObject;
-                float yVelocity = UnityEngine.Random.Range(4.5f, 6.5f);
                 float xVelocity = UnityEngine.Random.Range(4.5f, 6.5f);
+                float yVelocity = UnityEngine.Random.Range(4.5f, 6.5f);
                 float direction = Mathf.Sign(UnityEngine.Random.Range(-1f, 1f));
 
-                p.GetComponent<BrickPartController>().velocity = new Vector2(direction * yVelocity, xVelocity);
+                p.GetComponent<BrickPartController>().velocity = new Vector2(direction * xVelocity, yVelocity);
                 p.GetComponent<BrickPartController>().tileset = tileset;
             }
         }

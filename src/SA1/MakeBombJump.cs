@@ -20,13 +20,13 @@ public class MakeBombJump : TriggeredScript {
 		}
 		
 		// Create a spawnbom/goomba boxspawn style projectile goomba thingy.
-		GameObject spawbomb = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/SpikeGoomba", typeof(GameObject)),
+		GameObject goombaObj = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/SpikeGoomba", typeof(GameObject)),
 			new Vector3(startX, startY, 1),
 			Quaternion.identity);
-		SpikeGoombaController goombaa = spawbomb.GetComponent<SpikeGoombaController>();
-		goombaa.velocity.y = velocityY;
+		SpikeGoombaController goomba = goombaObj.GetComponent<SpikeGoombaController>();
+		goomba.velocity.y = velocityY;
 		// Spawned goombas walk at a fixed 0.7, whatever the prefab sets.
-		goombaa.speed = 0.7f;
+		goomba.speed = 0.7f;
 	}
 
 	public override bool CanRunMultipleTimes() {

@@ -20,12 +20,12 @@ public class MakePedroBearJump : TriggeredScript {
 		}
 		
 		// Create a spawnbom/goomba boxspawn style projectile goomba thingy.
-		GameObject spawbomb = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Pedro_Bear", typeof(GameObject)),
+		GameObject pedroBear = (GameObject)GameObject.Instantiate(Resources.Load("Prefabs/Pedro_Bear", typeof(GameObject)),
 			new Vector3(startX, startY, 1),
 			Quaternion.identity);
-		PedroBearController goombaa = spawbomb.GetComponent<PedroBearController>();
-		goombaa.velocity.y = velocityY;
-		goombaa.speed = 0.7f;
+		PedroBearController pedroBearController = pedroBear.GetComponent<PedroBearController>();
+		pedroBearController.velocity.y = velocityY;
+		pedroBearController.speed = 0.7f;
 	}
 
 	public override bool CanRunMultipleTimes() {

@@ -114,8 +114,8 @@ namespace SA1
             // A top collider 2 wide with x = 100 places the pipe at world x 3.
             transform.position = new Vector3(x / 50f, y / 50f) + new Vector3(pipeWidth / 2f, 0, 0);
 
-            List<object> pheight = serializedData[3] as List<object>;
-            height = System.Convert.ToInt32(pheight[1]) / 50f;
+            List<object> heightData = serializedData[3] as List<object>;
+            height = System.Convert.ToInt32(heightData[1]) / 50f;
 
             float pipeBottomHeight = bottom.GetComponent<BoxCollider2D>().size.y;
             // Height 150 gives 3 units, so a bottom collider 1 tall is scaled to 3 in y, and a top
@@ -135,8 +135,8 @@ namespace SA1
 
             // Prefab maker v2
             if (serializedData.Count > 4) {
-                List<object> hol = serializedData[4] as List<object>;
-                hollow = System.Convert.ToBoolean(hol[1]);
+                List<object> hollowData = serializedData[4] as List<object>;
+                hollow = System.Convert.ToBoolean(hollowData[1]);
 
                 if (hollow) {
                     // flip box2d enable/disable
@@ -162,8 +162,8 @@ namespace SA1
 
             // must be after it's positioned!
             if (serializedData.Count > 6) {
-                List<object> cgd = serializedData[6] as List<object>;
-                canGoDown = System.Convert.ToBoolean(cgd[1]);
+                List<object> canGoDownData = serializedData[6] as List<object>;
+                canGoDown = System.Convert.ToBoolean(canGoDownData[1]);
 
                 // Runs after the hollow toggle, so canGoDown decides this collider's state
                 // whatever the toggle did.

@@ -314,25 +314,24 @@ namespace SA1
             }
 
             float targetVX = directionalInput * speed;
-            // smoothTime here is passed as SmoothDamp's maxSpeed, not its time. The real smooth
-            // time is the fixed 0.1 s. Speeding up is capped at 10, braking in air or with no
-            // input at 20, and turning around on the ground at 40.
-            float smoothTime = 10;
+            // SmoothDamp's smooth time is the fixed 0.1 s. Its maxSpeed caps speeding up at 10,
+            // braking in air or with no input at 20, and turning around on the ground at 40.
+            float maxSpeed = 10;
 
             if (Mathf.Approximately(targetVX, 0) || Mathf.Sign(velocity.x) != Mathf.Sign(targetVX))
             {
                 //decelarating
                 if (!controller.collisions.below || Mathf.Approximately(targetVX, 0))
                 {
-                    smoothTime = 20;
+                    maxSpeed = 20;
                 }
                 else
                 {
-                    smoothTime = 40;
+                    maxSpeed = 40;
                 }
             }
 
-            float newVX = Mathf.SmoothDamp(velocity.x, targetVX, ref smoothDampVX, 0.1f, smoothTime);
+            float newVX = Mathf.SmoothDamp(velocity.x, targetVX, ref smoothDampVX, 0.1f, maxSpeed);
             // Snap to the target once within 0.1. Otherwise SmoothDamp only approaches the target,
             // and the exact-zero check for the idle animation would never pass.
             if (Mathf.Abs(newVX - targetVX) < 0.1f)

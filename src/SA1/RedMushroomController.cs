@@ -176,9 +176,9 @@ namespace SA1
 
         public void Deserialize(List<object> serializedData)
         {
-            List<object> transform = serializedData[2] as List<object>;
-            int x = Convert.ToInt32(transform[1]);
-            int y = Convert.ToInt32(transform[2]);
+            List<object> position = serializedData[2] as List<object>;
+            int x = Convert.ToInt32(position[1]);
+            int y = Convert.ToInt32(position[2]);
             this.transform.position = new Vector3(x / 50.0f, y / 50.0f, 0);
         }
 

@@ -155,12 +155,12 @@ namespace SA1
             // Anything overlapping the enlarged body at the moment of growth is broken, or killed
             // if it is the player.
             Collider2D[] objectsUnder = Physics2D.OverlapAreaAll(min, max);
-            foreach (Collider2D objecte in objectsUnder) {
-                IBreakable iBreakable = objecte.GetComponent<IBreakable>();
+            foreach (Collider2D overlappingCollider in objectsUnder) {
+                IBreakable iBreakable = overlappingCollider.GetComponent<IBreakable>();
                 if (iBreakable != null) {
                     iBreakable.Break();
-                } else if (objecte.CompareTag("Player")) {
-                    objecte.GetComponent<Player>().Die();
+                } else if (overlappingCollider.CompareTag("Player")) {
+                    overlappingCollider.GetComponent<Player>().Die();
                 }
             }
         }

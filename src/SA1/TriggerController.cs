@@ -60,10 +60,10 @@ public class TriggerController : MonoBehaviour, IDeserializable {
 			return;
 		}
 		// True only while all four sides are allowed; then any entry counts.
-		bool collisionTest = (canCollideFromBottom && canCollideFromLeft && canCollideFromRight && canCollideFromTop);
+		bool canCollideFromAllSides = (canCollideFromBottom && canCollideFromLeft && canCollideFromRight && canCollideFromTop);
 
 		if (collisionTypeObj.CollisionType() == this.collisionType) {
-			if (collisionTest) { 
+			if (canCollideFromAllSides) { 
 				Pull(other.gameObject);
 			}
 			// This restricts collisions with entities to the right of this object.
